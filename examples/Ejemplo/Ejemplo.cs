@@ -16,23 +16,29 @@ public static class Ejemplo
 		Midas.IAppServer midas = (Midas.IAppServer)kgn;
 		object datos;
 		string error;
-		kgn.Set_Appserver(args[0], args[1]);
-		if (kgn.ProgramLogin(new object[] { args[2], args[3] }, out datos, out error) != 0)
+		try
 		{
-			Console.WriteLine("Login rechazado: " + error);
-			return;
+			kgn.Set_Appserver(args[0], args[1]);
+			if (kgn.ProgramLogin(new object[] { args[2], args[3] }, out datos, out error) != 0)
+			{
+				Console.WriteLine("Login rechazado: " + error);
+				return;
+			}
+			Console.WriteLine("Login: " + Texto(datos));
+			kgn.AsignaEmpresa(new object[] { "01" });
+			Console.WriteLine("Fecha del servidor: " + kgn.BuscarFechaServidor());
+			Console.WriteLine("Proveedores:\n" + midas.AS_GetProviderNames());
+			int recibidos;
+			object parametros = DBNull.Value, propietario = null;
+			object registros = midas.AS_GetRecords(args[4], -1, out recibidos, 0, "", ref parametros, ref propietario);
+			Console.WriteLine(recibidos + " registros de " + args[4] + ": " + Texto(registros));
+			int resultado = kgn.EjecutarSQL(new object[] { args[5] }, out datos, out error);
+			Console.WriteLine("EjecutarSQL: " + resultado + " " + Texto(datos) + error);
 		}
-		Console.WriteLine("Login: " + Texto(datos));
-		kgn.AsignaEmpresa(new object[] { "01" });
-		Console.WriteLine("Fecha del servidor: " + kgn.BuscarFechaServidor());
-		Console.WriteLine("Proveedores:\n" + midas.AS_GetProviderNames());
-		int recibidos;
-		object parametros = DBNull.Value, propietario = null;
-		object registros = midas.AS_GetRecords(args[4], -1, out recibidos, 0, "", ref parametros, ref propietario);
-		Console.WriteLine(recibidos + " registros de " + args[4] + ": " + Texto(registros));
-		int resultado = kgn.EjecutarSQL(new object[] { args[5] }, out datos, out error);
-		Console.WriteLine("EjecutarSQL: " + resultado + " " + Texto(datos) + error);
-		((IDisposable)kgn).Dispose();
+		finally
+		{
+			((IDisposable)kgn).Dispose();
+		}
 	}
 
 	private static string Texto(object valor)

@@ -1,6 +1,9 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using KGnLgentBD;
 using Xunit;
 
@@ -13,6 +16,8 @@ public class KGnLgentTests : IDisposable
 	private IKGnLgent cliente;
 	private Midas.IAppServer midas;
 	private object propietario;
+	//Ocupa la base unos segundos y luego registra una salida
+	private const string Lenta = "INSERT INTO salidas SELECT 'admin', 'lenta', max(x) FROM (WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 5000000) SELECT x FROM c)";
 
 	public KGnLgentTests()
 	{
@@ -58,6 +63,12 @@ public class KGnLgentTests : IDisposable
 	private object[] Registros(int pCuenta, string pStComando, object pParams, out int pRecibidos, string pStProveedor = "empleados")
 	{
 		return (object[])midas.AS_GetRecords(pStProveedor, pCuenta, out pRecibidos, 0, pStComando, ref pParams, ref propietario);
+	}
+
+	//Acorta el tiempo de espera del canal actual del cliente
+	private void TiempoDeEspera(double pSegundos)
+	{
+		((IContextChannel)typeof(KGnLgent).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente)).OperationTimeout = TimeSpan.FromSeconds(pSegundos);
 	}
 
 	private void Reinicia()
@@ -124,6 +135,10 @@ public class KGnLgentTests : IDisposable
 		string error;
 		Assert.Equal(1, Sql(out datos, out error, "SELECT * FROM inexistente"));
 		Assert.Contains("inexistente", error);
+		//el servidor completa la sentencia después de vencido el tiempo de espera: no se envía de nuevo
+		TiempoDeEspera(0.3);
+		Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => Sql(out datos, out error, Lenta)).Message);
+		Assert.Equal(new object[] { new object[] { 1L } }, Sql("SELECT count(*) FROM salidas"));
 	}
 
 	[Fact]
@@ -155,6 +170,14 @@ public class KGnLgentTests : IDisposable
 		Assert.Equal(1, errores);
 		Assert.Equal(new object[] { new object[] { 1, "Repetido", "X" } }, rechazadas);
 		Assert.Equal(new object[] { new object[] { 4L }, new object[] { 5L } }, Sql("SELECT codigo FROM empleados WHERE codigo > 3"));
+		//otra sesión ocupa la base: el servidor aplica el delta después de vencido el tiempo de espera, y una sola vez
+		IKGnLgent otro = Conecta("admin", "kactus");
+		Task lenta = Task.Run(() => otro.EjecutarSQL(new object[] { Lenta }, out object datos, out string error));
+		Thread.Sleep(200);
+		TiempoDeEspera(0.3);
+		Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => midas.AS_ApplyUpdates("salidas", new object[] { new object[] { "admin", "NM", null } }, -1, out errores, ref propietario)).Message);
+		lenta.Wait();
+		Assert.Equal(new object[] { new object[] { "lenta" }, new object[] { "NM" } }, Sql("SELECT programa FROM salidas"));
 	}
 
 	[Fact]

@@ -112,14 +112,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		    if (res == null) { return System.DBNull.Value; }
 		    return res;
 		}
-		catch (System.TimeoutException)
+		catch (System.TimeoutException e)
 		{
 		    InicializaServer();
-		    object res;
-		    res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-		    
-		    if (res == null) { return System.DBNull.Value; }
-		    return res;
+		    //el servidor pudo haber aplicado ya el delta: no se envía de nuevo
+		    throw new COMException(e.GetType().FullName + Message);
 		}
 		catch (System.Exception ex)
 		{
@@ -316,6 +313,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 	{
 		g_valueA = valueA;
 		g_valueB = valueB;
+		if (com != null) { ((IClientChannel)com).Abort(); }
 	    this.com = new KactusDiscovery.ServiceWrapper<KGnLgentBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
 	}	
 	//Metodo Login
@@ -338,7 +336,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		{	
 			p_data_out =(int)0;
 			p_txtError =e.Message;
-			return 0;
+			return 1;
 		}
 
 
@@ -346,7 +344,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		{																														
 			p_data_out =(int)0;
 			p_txtError =e.Message;
-			return 0;
+			return 1;
 		}
 		catch (System.Exception ex)
 		{
@@ -563,14 +561,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		    return returnValue;
 
 		}		
-		catch (System.TimeoutException)																						
+		catch (System.TimeoutException e)																						
 		{																														
 			InicializaServer();
-			object[] pDataIN_O = (object[])pDataIN;
-			object[] pDataOUT_O;
-		    int returnValue = com.EjecutarSQL(pDataIN_O, out pDataOUT_O, out pStError);
-			pDataOUT = pDataOUT_O;
-		    return returnValue;																			
+			//el servidor pudo haber ejecutado ya la sentencia: no se envía de nuevo
+			throw new COMException(e.GetType().FullName + "  " + Message);
 		}
 
 		catch (System.Exception ex)
