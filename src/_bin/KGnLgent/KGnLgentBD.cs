@@ -1,10 +1,6 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.Resources;
-using System.Xml.Serialization;
-using System.Diagnostics.CodeAnalysis;
 
 namespace KGnLgentBD.ServiceReference   //  INICIO NAMESPASE " KGnLgentBD.ServiceReference "
 {
