@@ -330,7 +330,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{	
-			p_data_out =(int)0;
+			p_data_out =0;
 			p_txtError =e.Message;
 			return 1;
 		}
@@ -338,7 +338,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 
 		catch (System.TimeoutException e)																						
 		{																														
-			p_data_out =(int)0;
+			p_data_out =0;
 			p_txtError =e.Message;
 			return 1;
 		}
@@ -485,8 +485,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		try
 		{
 			object[] pDataIN_O = (object[])pDataIN;
-		    int returnValue = com.GenerarRMT(pDataIN_O);
-		    return returnValue;
+		    return com.GenerarRMT(pDataIN_O);
 		}
 		catch (System.ServiceModel.FaultException e)
 		{																													
