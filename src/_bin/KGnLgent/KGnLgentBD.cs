@@ -112,7 +112,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		{
 		    InicializaServer();
 		    //el servidor pudo haber aplicado ya el delta: no se envía de nuevo
-		    throw new COMException(e.GetType().FullName + Message);
+		    throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -196,7 +196,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}																																						
 		catch (System.TimeoutException e)																														
 		{																																						
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -221,7 +221,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -246,7 +246,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -271,7 +271,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}		
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -296,14 +296,14 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
 			throw new COMException(ex.GetType().FullName + ex.Message);
 		}
 	}
-	private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+	private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 	public void Set_Appserver(string valueA, string valueB)
 	{
@@ -376,11 +376,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName+Message);
+			throw new COMException(e.GetType().FullName+MensajeInactividad);
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (System.Exception ex)
 		{
@@ -401,11 +401,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message); 
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad); 
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}
 		catch (System.Exception ex)
 		{
@@ -440,11 +440,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}																														
 		catch (System.Exception ex)
 		{
@@ -469,11 +469,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);																				
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);																				
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}
 		catch (System.Exception ex)
 		{
@@ -493,11 +493,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}																														
 		catch (System.Exception ex)
 		{
@@ -518,11 +518,11 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		}
 		catch (System.ServiceModel.CommunicationException e)
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}																														
 		catch (System.TimeoutException e)																						
 		{																														
-			throw new COMException(e.GetType().FullName + "  " + Message);	
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);	
 		}
 		catch (System.Exception ex)
 		{
@@ -560,7 +560,7 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 		{																														
 			InicializaServer();
 			//el servidor pudo haber ejecutado ya la sentencia: no se envía de nuevo
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 
 		catch (System.Exception ex)
