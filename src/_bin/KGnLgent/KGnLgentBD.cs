@@ -307,8 +307,8 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 
 	public void Set_Appserver(string valueA, string valueB)
 	{
-		g_valueA = valueA;
-		g_valueB = valueB;
+		g_direccion = valueA;
+		g_servicio = valueB;
 		if (com != null) { ((IClientChannel)com).Abort(); }
 	    this.com = new KactusDiscovery.ServiceWrapper<KGnLgentBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
 	}	
@@ -573,12 +573,12 @@ public class KGnLgent: KGnLgentBD.IKGnLgent, Midas.IAppServer,System.IDisposable
 	private object g_data_in ;
 	private object g_data_out ;
 	private string g_Txterror ;
-	private string g_valueA;
-	private string g_valueB;
+	private string g_direccion;
+	private string g_servicio;
 
 	private void InicializaServer()
 	{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_direccion, g_servicio);
 			if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1)
 			{throw new COMException(g_Txterror); }
 			
